@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+public class HandValueCalculatorTests
+{
+    // "S2" is the two of spades, "HT" the ten of hearts; an ace is rank 1, as ParseCardValue gives it.
+    static List<Card> Hand(string cards) =>
+        cards.Split(' ').Select(c => new Card("A23456789TJQK".IndexOf(c[1]) + 1, (Card.Suit)"SHCD".IndexOf(c[0]))).ToList();
+
+    static string Ranks(List<Card> cards) => string.Join(" ", cards.Select(c => c.Rank));
+
+    [Theory]
+    [InlineData("SK H7 C9 DJ S2", "HighCard", "2 7 9 11 13", "")]
+    [InlineData("S4 H4 C9 DJ SK", "OnePair", "4 4", "13 11 9")]
+    [InlineData("S4 H4 C9 D9 SK", "TwoPair", "9 9 4 4", "13")]
+    [InlineData("S4 H4 C4 D9 SK", "ThreeOfAKind", "4 4 4", "13 9")]
+    [InlineData("S7 H4 C5 D6 S3", "Straight", "3 4 5 6 7", "")]
+    [InlineData("SA H2 C3 D4 S5", "Straight", "1 2 3 4 5", "")]
+    [InlineData("S2 S7 S9 SJ SK", "Flush", "2 7 9 11 13", "")]
+    [InlineData("S4 H9 C4 D9 S4", "FullHouse", "4 4 4", "9 9")]
+    [InlineData("S4 H4 C4 D4 SK", "FourOfAKind", "4 4 4 4", "13")]
+    [InlineData("H5 H6 H7 H8 H9", "StraightFlush", "5 6 7 8 9", "")]
+    public void EvaluatesEachRankWithItsMainCardsAndKickers(string cards, string rank, string mainCards, string kickers)
+    {
+        var value = new HandValueCalculator().EvaluateHand(Hand(cards));
+
+        Assert.Equal(rank, value.Rank.ToString());
+        Assert.Equal(mainCards, Ranks(value.MainCards));
+        Assert.Equal(kickers, Ranks(value.Kickers));
+    }
+}
