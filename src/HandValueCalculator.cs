@@ -126,7 +126,7 @@ public class HandValueCalculator : MonoBehaviour
     private bool IsRoyalFlush(List<Card> hand, out List<Card> mainCards)
     {
         // ロイヤルフラッシュかどうかを判定
-        mainCards = hand.Where(c => new[] { 14, 13, 12, 11, 10 }.Contains(c.Rank)).ToList();
+        mainCards = hand.Where(c => new[] { 1, 13, 12, 11, 10 }.Contains(c.Rank)).ToList();
 
         return IsSameSuit(hand) && mainCards.Count == 5;
 
@@ -280,8 +280,8 @@ public class HandValueCalculator : MonoBehaviour
 
     private bool IsConsecutive(List<Card> hand)
     {
-        // エースが1として扱われる場合の特別な条件
-        if (hand[0].Rank == 2 && hand[1].Rank == 3 && hand[2].Rank == 4 && hand[3].Rank == 5 && hand[4].Rank == 14)
+        // エースが1なので、A-10-J-Q-Kは1, 10, 11, 12, 13と並ぶ特別な条件
+        if (hand[0].Rank == 1 && hand[1].Rank == 10 && hand[2].Rank == 11 && hand[3].Rank == 12 && hand[4].Rank == 13)
         {
             return true;
         }

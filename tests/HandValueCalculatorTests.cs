@@ -17,10 +17,12 @@ public class HandValueCalculatorTests
     [InlineData("S4 H4 C4 D9 SK", "ThreeOfAKind", "4 4 4", "13 9")]
     [InlineData("S7 H4 C5 D6 S3", "Straight", "3 4 5 6 7", "")]
     [InlineData("SA H2 C3 D4 S5", "Straight", "1 2 3 4 5", "")]
+    [InlineData("HT CJ SQ DK HA", "Straight", "1 10 11 12 13", "")]
     [InlineData("S2 S7 S9 SJ SK", "Flush", "2 7 9 11 13", "")]
     [InlineData("S4 H9 C4 D9 S4", "FullHouse", "4 4 4", "9 9")]
     [InlineData("S4 H4 C4 D4 SK", "FourOfAKind", "4 4 4 4", "13")]
     [InlineData("H5 H6 H7 H8 H9", "StraightFlush", "5 6 7 8 9", "")]
+    [InlineData("SK ST SQ SA SJ", "RoyalFlush", "1 10 11 12 13", "")]
     public void EvaluatesEachRankWithItsMainCardsAndKickers(string cards, string rank, string mainCards, string kickers)
     {
         var value = new HandValueCalculator().EvaluateHand(Hand(cards));
