@@ -18,6 +18,7 @@ public class LoadingManager : MonoBehaviourPunCallbacks
 
     private void Start()
     {
+        PhotonNetwork.NickName = LobbyManager.PlayerUsername;
         ConnectToPhotonServer();
         DisplayPlayerUsernames();
     }

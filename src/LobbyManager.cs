@@ -89,7 +89,7 @@ public class LobbyManager : MonoBehaviour
             await UpdateDisplayName(user, newUsername);
             await UpdateUsernameInDatabase(user.UserId, newUsername);
 
-            usernameText.text = newUsername;
+            usernameText.text = PlayerUsername = newUsername;
             changeUsernameInput.gameObject.SetActive(false);
         }
         else
