@@ -70,7 +70,7 @@ public class HeartManager : MonoBehaviourPunCallbacks
             heartsOpponent[i].sprite = (i < healthOpponent) ? fullHeart : emptyHeart;
         }
 
-        if (healthOpponent == 0 && photonView.IsMine)
+        if (healthOpponent == 0)
         {
             photonView.RPC("EndGame", RpcTarget.AllBuffered, "You Win!!!", "You Lose!!!");
             UpdateWinCountForPlayer(auth.CurrentUser.UserId);
@@ -78,9 +78,9 @@ public class HeartManager : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    private void EndGame(string resultForSelf, string resultForOpponent)
+    private void EndGame(string resultForSelf, string resultForOpponent, PhotonMessageInfo info)
     {
-        ResultText.text = photonView.IsMine ? resultForSelf : resultForOpponent;
+        ResultText.text = info.Sender.IsLocal ? resultForSelf : resultForOpponent;
         EndGamePanel.SetActive(true);
     }
 
