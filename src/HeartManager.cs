@@ -86,6 +86,7 @@ public class HeartManager : MonoBehaviourPunCallbacks
 
     public void OnLobbyButtonClicked()
     {
+        PhotonNetwork.LeaveRoom();
         SceneManager.LoadScene("LobbyScene");
     }
 

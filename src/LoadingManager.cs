@@ -29,6 +29,10 @@ public class LoadingManager : MonoBehaviourPunCallbacks
         {
             StartCoroutine(ConnectToPhotonServerAsync());
         }
+        else
+        {
+            JoinRandomRoom();
+        }
     }
 
     private IEnumerator ConnectToPhotonServerAsync()
