@@ -36,7 +36,7 @@ namespace UnityEngine
             gameObject.destroyed = gameObject.transform.destroyed = true;
             gameObject.components.ForEach(c => c.destroyed = true);
             Objects.Remove(gameObject);
-            Coroutines.RemoveAll(c => c.owner.gameObject == gameObject);
+            Coroutines.RemoveAll(c => ReferenceEquals(c.owner.gameObject, gameObject));
         }
 
         // One frame: a pending scene load, main-thread continuations, Start, Update, coroutines, then the
