@@ -32,6 +32,15 @@ public class UIManager : MonoBehaviourPun
         }
     }
 
+    /// <summary>
+    /// A player's properties go with it into its next room, so each game starts with the slot
+    /// property false.
+    /// </summary>
+    void Start()
+    {
+        RemoveCardFromSlot();
+    }
+
     public void UpdatePlayerCardSlot(Sprite cardSprite)
     {
         // Setting the colour to white makes the slot visible; RemoveCardFromSlot hides it with a
@@ -98,12 +107,11 @@ public class UIManager : MonoBehaviourPun
 
 
     /// <summary>
-    /// The local check uses the flag, which SyncCardSlotStatus can also set from another client's
-    /// RPC.
+    /// The local check reads the player's own slot, as AreAllPlayerPokerSlotsOccupied does.
     /// </summary>
     public bool AreAllPlayerSlotsOccupied()
     {
-        if (!isCardSlotOccupied)
+        if (!IsCardSlotOccupied())
         {
             return false;
         }
@@ -207,10 +215,12 @@ public class UIManager : MonoBehaviourPun
     }
     
     /// <summary>
-    /// Resets both local slots and then asks the other clients to reset theirs the same way.
+    /// Resets both local slots and this player's slot property, then asks the other clients to
+    /// reset their slots the same way.
     /// </summary>
     public void ClearNumberSlot()
     {
+        RemoveCardFromSlot();
         // 清空本地槽
         playerNumberCardSlot.sprite = defaultCardSprite;
         playerNumberCardSlot.color = Color.clear;

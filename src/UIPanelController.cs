@@ -52,6 +52,7 @@ public class UIPanelController : MonoBehaviourPun
         pickPokerPanel.SetActive(false);  // 初始时隐藏弹窗
 
         InitializePokerDeck();  // 初始化扑克牌桌面
+        RemovePokerCardFromSlot();  // 属性会带入下一个房间，每局开始时重置
     }
 
     /// <summary>
@@ -444,11 +445,12 @@ public class UIPanelController : MonoBehaviourPun
     }
     
     /// <summary>
-    /// Resets every local player and opponent slot, then asks the other clients to do the same
-    /// through RPC_ClearPokerSlotForOpponent.
+    /// Resets every local player and opponent slot and this player's slot property, then asks the
+    /// other clients to reset their slots through RPC_ClearPokerSlotForOpponent.
     /// </summary>
     public void ClearPokerSlot()
     {
+        RemovePokerCardFromSlot();
         // 清空本地槽
         foreach (var slot in playerPokerCardSlots)
         {

@@ -28,11 +28,11 @@ public class RoundTests
                     if (player == 1 && phase is "Check_Number" or "Settlement") hearts.Add((duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
                 }
                 seen[^1] = (phase, seen[^1].ticks + 1);
-                // A frame into the phase, player 1 fills its number slot in the first Pick_Card and player 2 only in
-                // the repeat; the other way round for the poker slots.
+                // A frame into the phase, player 2 fills its number slot in the first Pick_Card and player 1, the
+                // master, only in the repeat; the other way round for the poker slots.
                 int picks = seen.Count(p => p.name == phase);
-                if (seen[^1].ticks == 2 && phase == "Pick_Card" && picks == player) duel.PlayNumber(player, 0);
-                if (seen[^1].ticks == 2 && phase == "Pick_Poker" && picks == 3 - player) duel.PlayPoker(player, Duel.Poker(20 + player * 10, Duel.FourOfAKind));
+                if (seen[^1].ticks == 2 && phase == "Pick_Card" && picks == 3 - player) duel.PlayNumber(player, 0);
+                if (seen[^1].ticks == 2 && phase == "Pick_Poker" && picks == player) duel.PlayPoker(player, Duel.Poker(20 + player * 10, Duel.FourOfAKind));
                 last[player - 1] = time;
             }
         }
@@ -42,7 +42,7 @@ public class RoundTests
             Assert.Equal("Check_Card Pick_Card Pick_Card Check_Number Pick_Poker Pick_Poker Settlement Change Check_Card", string.Join(" ", seen.Select(p => p.name)));
             Assert.Equal(new[] { 15, 15, 10, 20, 20, 10, 1 }, seen.Skip(1).Take(7).Select(p => (int)Math.Round(p.ticks * Match.Step)));
         }
-        Assert.Equal(new[] { (3, 2), (2, 2) }, hearts);
+        Assert.Equal(new[] { (2, 3), (2, 2) }, hearts);
     }
 
     [Fact]
@@ -134,6 +134,23 @@ public class RoundTests
         Assert.Contains("[1] Player lost a life because the poker card total did not match the number card value.", duel.Log.ToString());
         Assert.Contains("[2] 发现重复卡牌: ", duel.Log.ToString());
         Assert.Equal((2, 1), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
+    }
+
+    [Fact]
+    public void InALaterRoundAnEmptyPokerSlotCostsThatPlayerAHeartAndRepeatsPickPokerOnBoth()
+    {
+        var duel = Duel.Game();
+        var played = PlayRound(duel, new HashSet<string>(), (1, Duel.FourOfAKind, null), (2, Duel.OnePair, null));
+        duel.Until("Pick_Card");
+        duel.PlayNumber(1, (played[0] + 1) % 5);
+        duel.PlayNumber(2, (played[1] + 1) % 5);
+        duel.Until("Pick_Poker");
+        duel.PlayPoker(1, Duel.Poker(20, Duel.OnePair));
+
+        duel.Run("wait 20.5");
+
+        Assert.Equal(("Pick_Poker", "Pick_Poker"), (duel.Text(1, "phaseText"), duel.Text(2, "phaseText")));
+        Assert.Equal((3, 1), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
     }
 
     // Each player plays a number card from 16 to 49 and poker cards of the pattern that add up to it: off by
