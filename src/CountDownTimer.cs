@@ -495,8 +495,8 @@ public class CountDownTimer : MonoBehaviourPunCallbacks
     /// </summary>
     public bool CheckUsedPokerCards()
     {
-        // 遍历玩家卡槽和对手卡槽的卡片
-        foreach (Image card in numberCardController.player_1_Poker_Card_Slot.Concat(numberCardController.player_2_Poker_Card_Slot))
+        // 只遍历玩家自己的卡槽，对手的重复由对手的客户端处罚
+        foreach (Image card in numberCardController.player_1_Poker_Card_Slot)
         {
             if (card.sprite != null)
             {

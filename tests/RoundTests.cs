@@ -119,7 +119,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void SettlementCostsAHeartForAWrongTotalAReusedCardOrTheWeakerHand_ChangeClearsTheSlots()
+    public void SettlementCostsAHeartForAWrongTotalOrTheWeakerHand_AndForAReusedCardOnlyToItsPlayer_ChangeClearsTheSlots()
     {
         var duel = Duel.Game();
         var used = new HashSet<string>();
@@ -134,6 +134,11 @@ public class RoundTests
         Assert.Contains("[1] Player lost a life because the poker card total did not match the number card value.", duel.Log.ToString());
         Assert.Contains("[2] 发现重复卡牌: ", duel.Log.ToString());
         Assert.Equal((2, 1), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
+
+        PlayRound(duel, used, (1, Duel.OnePair, 0), (2, Duel.FourOfAKind, null));
+
+        Assert.Contains("[2] 玩家的牌更强，没有受到伤害。", duel.Log.ToString());
+        Assert.Equal((1, 1), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
     }
 
     [Fact]
