@@ -91,19 +91,32 @@ public class MatchTests
     }
 
     [Fact]
-    public void AfterAGameBothPlayersCanPlayAgainInANewRoom()
+    public void AfterAGameTheFirstBackWaitsInANewRoom_ThenBothPlayAgain_AndAnEmptySlotRepeatsPickCardOnBoth()
     {
         var duel = Duel.Game();
-        duel.Run("2 Test_dmg", "2 Test_dmg", "2 Test_dmg", "wait 0.3", "1 LobbyButton", "2 LobbyButton", "wait 0.3");
+        duel.Until("Pick_Card");
+        duel.PlayNumber(1, 0);
+        duel.PlayNumber(2, 0);
+        duel.Run("2 Test_dmg", "2 Test_dmg", "2 Test_dmg", "wait 0.3", "1 LobbyButton", "wait 0.3");
 
-        duel.Run("2 PlayButton", "wait 1", "1 PlayButton", "wait 0.5");
+        duel.Run("1 PlayButton", "wait 1");
+        Assert.Equal("Waiting for opponent...", duel.Text(1, "opponentUsernameText"));
+        Assert.Equal("You Lose!!!", duel.Text(2, "ResultText"));
+        duel.Run("2 LobbyButton", "wait 0.3", "2 PlayButton", "wait 1");
 
         var rooms = Regex.Matches(duel.Log.ToString(), @"\[1\] \w+ joined (Room\d+)\n").Select(m => m.Groups[1].Value).ToArray();
         Assert.Equal(2, rooms.Length);
         Assert.NotEqual(rooms[0], rooms[1]);
-        Assert.Equal("[1] GameScene", duel.Scene(1));
-        Assert.Equal("[2] GameScene", duel.Scene(2));
-        Assert.Equal(3, duel.Hearts(1, "heartsSelf"));
-        Assert.Contains("[2] Player 1 Cards: ", duel.Log.ToString());
+        Assert.Equal(2, Regex.Matches(duel.Log.ToString(), @"\[1\] Player 1 Cards: ").Count);
+        duel.Until("Pick_Card");
+        duel.PlayNumber(1, 0);
+        duel.Run("wait 15.5");
+        Assert.Equal(("Pick_Card", "Pick_Card"), (duel.Text(1, "phaseText"), duel.Text(2, "phaseText")));
+        Assert.Equal((3, 2), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
+        duel.PlayNumber(2, 0);
+        duel.Until("Check_Number");
+        duel.Run("wait 0.2");
+        Assert.Equal((duel.Sprite(2, "playerNumberCardSlot"), duel.Sprite(1, "playerNumberCardSlot")), (duel.Sprite(1, "opponentNumberCardSlot"), duel.Sprite(2, "opponentNumberCardSlot")));
+        Assert.DoesNotContain("Exception", duel.Log.ToString());
     }
 }

@@ -49,6 +49,7 @@ namespace Photon.Realtime
 
         public string Name { get; internal set; }
         public int PlayerCount => Players.Count;
+        public bool IsOpen { set => Pun.PhotonNetwork.Server.SetRoomOpen(Pun.PhotonNetwork.Client, value); }
     }
 }
 

@@ -99,6 +99,9 @@ namespace Stubs.Server
             Post(leaving, 1, "connected");
         }
 
+        // A closed room is not found by JoinRandomRoom.
+        public void SetRoomOpen(int client, bool isOpen) => clients[client].Room.IsOpen = isOpen;
+
         public void SetProperties(int client, Dictionary<object, object> properties)
         {
             var player = clients[client];
