@@ -82,6 +82,7 @@ public class HeartManager : MonoBehaviourPunCallbacks
     {
         ResultText.text = info.Sender.IsLocal ? resultForSelf : resultForOpponent;
         EndGamePanel.SetActive(true);
+        FindObjectOfType<CountDownTimer>().StopAllCoroutines();
     }
 
     public void OnLobbyButtonClicked()

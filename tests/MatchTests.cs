@@ -72,7 +72,7 @@ public class MatchTests
     [Theory]
     [InlineData(1)]
     [InlineData(2)]
-    public void EachLostHeartShowsOnBothScreens_AtNoneTheEndPanelShowsTheResultAndTheRecordsGrow(int loser)
+    public void EachLostHeartShowsOnBothScreens_AtNoneTheEndPanelKeepsTheResultAndTheRecordsGrowOnce(int loser)
     {
         var duel = Duel.Game();
         int winner = 3 - loser;
@@ -85,6 +85,9 @@ public class MatchTests
         Assert.Equal((0, 0), (duel.Hearts(loser, "heartsSelf"), duel.Hearts(winner, "heartsOpponent")));
         Assert.Equal("You Lose!!!", duel.Text(loser, "ResultText"));
         Assert.Equal("You Win!!!", duel.Text(winner, "ResultText"));
+        duel.Run("wait 70");
+        Assert.Equal(("You Lose!!!", "You Win!!!"), (duel.Text(loser, "ResultText"), duel.Text(winner, "ResultText")));
+        Assert.Equal(3, duel.Hearts(winner, "heartsSelf"));
         duel.Run("1 LobbyButton", "2 LobbyButton", "wait 0.2");
         Assert.Contains("historyText \"Wins: 0\nLosses: 1\"", duel.Show(loser));
         Assert.Contains("historyText \"Wins: 1\nLosses: 0\"", duel.Show(winner));

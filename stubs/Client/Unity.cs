@@ -27,6 +27,8 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Engine.Components<T>().Where(c => (c as Component)?.gameObject.activeInHierarchy != false).ToArray();
 
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
         // As in Unity, a destroyed object compares equal to null.
         public static bool operator ==(Object x, Object y) =>
             x is null || x.destroyed ? y is null || y.destroyed : ReferenceEquals(x, y);
@@ -108,6 +110,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) => Engine.Coroutines.RemoveAll(c => c.routine == routine);
+
+        public void StopAllCoroutines() => Engine.Coroutines.RemoveAll(c => ReferenceEquals(c.owner, this));
     }
 
     public class Sprite : Object
