@@ -159,9 +159,12 @@ public class CountDownTimer : MonoBehaviourPunCallbacks
                 if (!UIManager.Instance.AreAllPlayerSlotsOccupied())
                 {
                     Debug.Log("有玩家的卡槽为空，重新开始 Pick_Card 阶段。");
-                    // Returns before the switch, so currentPhase stays Pick_Card and the same
-                    // phase restarts with its full duration.
-                    StartNextPhase();
+                    // Returns before the switch, so currentPhase stays Pick_Card and the master
+                    // restarts the same phase with its full duration.
+                    if (PhotonNetwork.IsMasterClient)
+                    {
+                        StartNextPhase();
+                    }
                     return;
                 }
             }
@@ -180,7 +183,10 @@ public class CountDownTimer : MonoBehaviourPunCallbacks
                 if (!UIPanelController.Instance.AreAllPlayerPokerSlotsOccupied())
                 {
                     Debug.Log("有玩家的扑克卡槽为空，重新开始 Pick_Poker 阶段。");
-                    StartNextPhase();
+                    if (PhotonNetwork.IsMasterClient)
+                    {
+                        StartNextPhase();
+                    }
                     return;
                 }
             }

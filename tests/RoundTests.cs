@@ -43,6 +43,8 @@ public class RoundTests
             Assert.Equal(new[] { 15, 15, 10, 20, 20, 10, 1 }, seen.Skip(1).Take(7).Select(p => (int)Math.Round(p.ticks * Match.Step)));
         }
         Assert.Equal(new[] { (2, 3), (2, 2) }, hearts);
+        // Only the master starts a phase, so its countdown is never restarted from the other client.
+        Assert.DoesNotContain("[1] 开始", duel.Log.ToString());
     }
 
     [Fact]
@@ -142,12 +144,17 @@ public class RoundTests
     }
 
     [Fact]
-    public void InALaterRoundAnEmptyPokerSlotCostsThatPlayerAHeartAndRepeatsPickPokerOnBoth()
+    public void InALaterRoundAnEmptySlotCostsThatPlayerAHeartAndRepeatsThePickPhaseOnBoth()
     {
         var duel = Duel.Game();
-        var played = PlayRound(duel, new HashSet<string>(), (1, Duel.FourOfAKind, null), (2, Duel.OnePair, null));
+        var played = PlayRound(duel, new HashSet<string>(), (1, Duel.OnePair, null), (2, Duel.FourOfAKind, null));
         duel.Until("Pick_Card");
         duel.PlayNumber(1, (played[0] + 1) % 5);
+
+        duel.Run("wait 15.5");
+
+        Assert.Equal(("Pick_Card", "Pick_Card"), (duel.Text(1, "phaseText"), duel.Text(2, "phaseText")));
+        Assert.Equal((2, 2), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
         duel.PlayNumber(2, (played[1] + 1) % 5);
         duel.Until("Pick_Poker");
         duel.PlayPoker(1, Duel.Poker(20, Duel.OnePair));
@@ -155,7 +162,7 @@ public class RoundTests
         duel.Run("wait 20.5");
 
         Assert.Equal(("Pick_Poker", "Pick_Poker"), (duel.Text(1, "phaseText"), duel.Text(2, "phaseText")));
-        Assert.Equal((3, 1), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
+        Assert.Equal((2, 1), (duel.Hearts(1, "heartsSelf"), duel.Hearts(2, "heartsSelf")));
     }
 
     // Each player plays a number card from 16 to 49 and poker cards of the pattern that add up to it: off by
