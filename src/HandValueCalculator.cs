@@ -93,7 +93,7 @@ public class HandValueCalculator : MonoBehaviour
             if (IsStraightFlush(sortedList, out List<Card> straightFlushMainCards))
                 return new HandValue(HandRank.StraightFlush, straightFlushMainCards, new List<Card>());
 
-            return new HandValue(HandRank.Flush, sortedList.Take(5).ToList(), sortedList.Skip(5).ToList());
+            return new HandValue(HandRank.Flush, sortedList.OrderByDescending(c => c.Rank).Take(5).ToList(), sortedList.OrderByDescending(c => c.Rank).Skip(5).ToList());
 
         }
 
@@ -115,7 +115,7 @@ public class HandValueCalculator : MonoBehaviour
         if (IsOnePair(sortedList, out List<Card> onePairCards, out List<Card> onePairKickers))
             return new HandValue(HandRank.OnePair, onePairCards, onePairKickers);
 
-        return new HandValue(HandRank.HighCard, sortedList.Take(5).ToList(), sortedList.Skip(5).ToList());
+        return new HandValue(HandRank.HighCard, sortedList.OrderByDescending(c => c.Rank).Take(5).ToList(), sortedList.OrderByDescending(c => c.Rank).Skip(5).ToList());
 
     }
 
@@ -198,7 +198,8 @@ public class HandValueCalculator : MonoBehaviour
 
         if (IsConsecutive(hand))
         {
-            mainCards = hand.Take(5).ToList();  // ストレートのカードはメインカード
+            // ストレートのカードはメインカード。A-10-J-Q-Kのエースは最上位なので末尾に置く
+            mainCards = hand[0].Rank == 1 && hand[1].Rank == 10 ? hand.Skip(1).Append(hand[0]).ToList() : hand.Take(5).ToList();
             return true;
         }
 
