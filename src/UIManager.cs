@@ -198,18 +198,18 @@ public class UIManager : MonoBehaviourPun
             {
                 // 获取本地玩家的卡牌，并同步到对手
                 Sprite playerCardSprite = UIManager.Instance.GetCardInSlot();
-                photonView.RPC("ShowOpponentCard", player, playerCardSprite);
+                photonView.RPC("ShowOpponentCard", player, playerCardSprite.name);
             }
         }
     }
 
 
     [PunRPC]
-    private void ShowOpponentCard(Sprite cardSprite)
+    private void ShowOpponentCard(string spriteName)
     {
         if (opponentNumberCardSlot != null)
         {
-            opponentNumberCardSlot.sprite = cardSprite;
+            opponentNumberCardSlot.sprite = Resources.Load<Sprite>("Sprites/Number_Card/" + spriteName);
             opponentNumberCardSlot.color = Color.white;
         }
     }

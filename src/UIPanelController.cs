@@ -411,22 +411,23 @@ public class UIPanelController : MonoBehaviourPun
         {
             if (player != PhotonNetwork.LocalPlayer)
             {
-                // 获取本地玩家的卡牌，并同步到对手
-                photonView.RPC("ShowOpponentPokerCards", player, playerCardSprites.ToArray());
+                // 获取本地玩家的卡牌，并同步到对手。Sprites cannot be sent, so their names are, as
+                // one string[] argument.
+                photonView.RPC("ShowOpponentPokerCards", player, new object[] { playerCardSprites.Select(sprite => sprite.name).ToArray() });
             }
         }
     }
     
     [PunRPC]
-    void ShowOpponentPokerCards(Sprite[] cardSprites)
+    void ShowOpponentPokerCards(string[] spriteNames)
     {
         // Fills opponent slots from index 0 and stops at the shorter of the two lengths; slots
         // past the received count keep their old sprite.
-        for (int i = 0; i < cardSprites.Length && i < opponentPokerCardSlots.Length; i++)
+        for (int i = 0; i < spriteNames.Length && i < opponentPokerCardSlots.Length; i++)
         {
             if (opponentPokerCardSlots[i] != null)
             {
-                opponentPokerCardSlots[i].sprite = cardSprites[i];
+                opponentPokerCardSlots[i].sprite = Resources.Load<Sprite>("Sprites/Poker_Card/" + spriteNames[i]);
                 opponentPokerCardSlots[i].color = Color.white;
             }
         }
