@@ -27,9 +27,8 @@ void Start()
         auth.CreateUserWithEmailAndPasswordAsync(email,password).ContinueWithOnMainThread(task=>
         {
             // Runs via ContinueWithOnMainThread, so the UI text, PlayerPrefs and scene load here
-            // happen on Unity's main thread. A cancelled task counts as completed, not faulted, so
-            // it also lands here.
-            if(task.IsCompleted&&!task.IsFaulted)
+            // happen on Unity's main thread. A cancelled task has no result, so it fails too.
+            if(task.IsCompleted&&!task.IsFaulted&&!task.IsCanceled)
             {
                 var user=task.Result.User;
 
@@ -59,7 +58,7 @@ void Start()
         {
             // Same success test and stored keys as Register, so the lobby reads UserID and
             // DisplayName the same way after either path.
-            if(task.IsCompleted && !task.IsFaulted)
+            if(task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
             {
                 var user=task.Result.User;
 

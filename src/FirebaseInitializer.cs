@@ -13,12 +13,17 @@ public class FirebaseInitializer : MonoBehaviour
 {
     private void Start()
     {
-        // The task result is not inspected, so this logs ready even when dependencies could not be
-        // resolved.
         FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
         {
-            FirebaseApp app = FirebaseApp.DefaultInstance;
-            Debug.Log("Firebase is ready");
+            if (task.Result == DependencyStatus.Available)
+            {
+                FirebaseApp app = FirebaseApp.DefaultInstance;
+                Debug.Log("Firebase is ready");
+            }
+            else
+            {
+                Debug.LogError("Could not resolve all Firebase dependencies: " + task.Result);
+            }
         });
     }
 }
