@@ -125,24 +125,24 @@ public class UIManager : MonoBehaviourPun
     /// </summary>
     private bool CheckOtherPlayersSlots()
     {
-        foreach (var kvp in PhotonNetwork.PlayerList)
+        foreach (var player in PhotonNetwork.PlayerList)
         {
-            if (kvp != PhotonNetwork.LocalPlayer)
+            if (player != PhotonNetwork.LocalPlayer)
             {
-                Debug.Log($"Checking properties for player: {kvp.NickName}");
-                if (kvp.CustomProperties == null)
+                Debug.Log($"Checking properties for player: {player.NickName}");
+                if (player.CustomProperties == null)
                 {
-                    Debug.Log($"CustomProperties is null for player: {kvp.NickName}");
+                    Debug.Log($"CustomProperties is null for player: {player.NickName}");
                     return false;
                 }
 
-                if (!kvp.CustomProperties.ContainsKey("IsCardSlotOccupied"))
+                if (!player.CustomProperties.ContainsKey("IsCardSlotOccupied"))
                 {
-                    Debug.Log($"IsCardSlotOccupied not found in CustomProperties for player: {kvp.NickName}");
+                    Debug.Log($"IsCardSlotOccupied not found in CustomProperties for player: {player.NickName}");
                     return false;
                 }
 
-                if (!(bool)kvp.CustomProperties["IsCardSlotOccupied"])
+                if (!(bool)player.CustomProperties["IsCardSlotOccupied"])
                 {
                     return false;
                 }

@@ -296,25 +296,25 @@ public class UIPanelController : MonoBehaviourPun
     private bool CheckOtherPlayersPokerSlots()
     {
         // 遍历所有玩家，检查他们的扑克牌槽是否都被占用
-        foreach (var kvp in PhotonNetwork.PlayerList)
+        foreach (var player in PhotonNetwork.PlayerList)
         {
-            if (kvp != PhotonNetwork.LocalPlayer)
+            if (player != PhotonNetwork.LocalPlayer)
             {
-                Debug.Log($"Checking properties for player: {kvp.NickName}");
-                if (kvp.CustomProperties == null)
+                Debug.Log($"Checking properties for player: {player.NickName}");
+                if (player.CustomProperties == null)
                 {
-                    Debug.Log($"CustomProperties is null for player: {kvp.NickName}");
+                    Debug.Log($"CustomProperties is null for player: {player.NickName}");
                     return false;
                 }
 
-                if (!kvp.CustomProperties.ContainsKey("IsPokerCardSlotOccupied"))
+                if (!player.CustomProperties.ContainsKey("IsPokerCardSlotOccupied"))
                 {
-                    Debug.Log($"IsPokerCardSlotOccupied not found in CustomProperties for player: {kvp.NickName}");
+                    Debug.Log($"IsPokerCardSlotOccupied not found in CustomProperties for player: {player.NickName}");
                     return false;
                 }
 
                 // 如果有玩家的扑克牌槽没有被占用，返回 false
-                if (!(bool)kvp.CustomProperties["IsPokerCardSlotOccupied"])
+                if (!(bool)player.CustomProperties["IsPokerCardSlotOccupied"])
                 {
                     return false;
                 }
