@@ -506,8 +506,6 @@ public class CountDownTimer : MonoBehaviourPunCallbacks
         {
             if (card.sprite != null)
             {
-                int spriteId = card.sprite.GetInstanceID();  // 获取玩家卡片的 sprite ID
-
                 // 检查全局 usedPokerCardDeck 中是否包含了相同的 sprite
                 if (usedPokerCardDeck.Contains(card.sprite))
                 {

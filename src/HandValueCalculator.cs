@@ -194,8 +194,6 @@ public class HandValueCalculator : MonoBehaviour
     /// </summary>
     private bool IsStraight(List<Card> hand, out List<Card> mainCards)
     {
-        mainCards = new List<Card>();
-
         if (IsConsecutive(hand))
         {
             // ストレートのカードはメインカード。A-10-J-Q-Kのエースは最上位なので末尾に置く

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public string name { get; set; }
 
-        public int GetInstanceID() => id;
-
         public static void Destroy(Object obj)
         {
             if (obj is GameObject gameObject) Engine.Destroy(gameObject);
